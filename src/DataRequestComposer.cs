@@ -12,14 +12,6 @@ namespace Syvetix.EFP
     using System.Text.RegularExpressions;
     using System.Xml.Serialization;
 
-    using Syvetix.DUI;
-    using Syvetix.DUI.Component;
-    using Syvetix.DUI.Controls;
-    using Syvetix.DUI.Utilities;
-    using Syvetix.S4.Common;
-    using Syvetix.V4;
-    using Syvetix.V4.Achieve2;
-
     using iTextSharp.text.xml;
     #endregion
 
@@ -110,7 +102,7 @@ namespace Syvetix.EFP
         {
             var result = new List<string>();
 
-            foreach (DictionaryEntry fields in pageStamper.AcroFields.Fields)
+            foreach (var fields in pageStamper.AcroFields.Fields)
             {
                 var fieldName = fields.Key as string;
                 result.Add(fieldName.Substring(fieldName.LastIndexOf('.') + 1));
