@@ -78,8 +78,8 @@ namespace Syvetix.EFP
                     var fieldNames = GetFieldNames(pdfStamper);
                     foreach (var fieldName in fieldNames)
                     {
-                        // Remove any [n] index from the name
-                        string normalizedName = Regex.Replace(fieldName, @"\[\d+\]", ""); 
+                        // Remove any parent names and [n] index from the name
+                        string normalizedName = Regex.Replace(fieldName.Substring(fieldName.LastIndexOf('.') + 1), @"\[\d+\]", ""); 
                         if (mapping.ContainsKey(normalizedName))
                         {
                             pdfStamper.AcroFields.SetField(fieldName, mapping[normalizedName]);
@@ -105,7 +105,7 @@ namespace Syvetix.EFP
             foreach (var fields in pageStamper.AcroFields.Fields)
             {
                 var fieldName = fields.Key as string;
-                result.Add(fieldName.Substring(fieldName.LastIndexOf('.') + 1));
+                result.Add(fieldName);
             }
 
             return result;
