@@ -102,10 +102,9 @@ namespace Syvetix.EFP
         {
             var result = new List<string>();
 
-            foreach (var fields in pageStamper.AcroFields.Fields)
+            foreach (var field in pageStamper.AcroFields.Fields)
             {
-                var fieldName = fields.Key as string;
-                result.Add(fieldName);
+                result.Add(field.Key);
             }
 
             return result;
